@@ -1,6 +1,5 @@
 using System;
 
-using BMX = BMXNet;
 using Infragistics.Win.UltraWinGrid;
 using System.Data;
 

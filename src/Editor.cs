@@ -42,8 +42,8 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor {
 		#region 'HasChanges'
 		public virtual bool HasChanges() {
 			// GetChanges returns null when no row was added, edited or deleted, so null means
-			// nothing to save.
-			return (this.Data.GetChanges() != null);
+			// nothing to save; a table never loaded has nothing to save either.
+			return (this.Data != null && this.Data.GetChanges() != null);
 		}
 		#endregion
 

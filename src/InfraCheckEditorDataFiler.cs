@@ -5,7 +5,6 @@ using Inf = Infragistics.Win.UltraWinGrid;
 using Infragistics.Win;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
-using Infragistics.Win.UltraWinGrid.ExcelExport;
 
 namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 {

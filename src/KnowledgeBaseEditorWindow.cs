@@ -77,6 +77,8 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 					components.Dispose();
 				}
 			}
+			// Detached first: Mono's menu code fails on a form closed while it loads.
+			Menu = null;
 			base.Dispose( disposing );
 		}
 
@@ -130,18 +132,19 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
             this.menuItem10,
             this.menuItem3});
             this.menuItem1.Text = "RPMS";
+            this.menuItem1.Popup += new System.EventHandler(this.menuItem5_Popup);
             // 
             // menuItem5
             // 
             this.menuItem5.Index = 0;
             this.menuItem5.Text = "Save";
-            this.menuItem5.Popup += new System.EventHandler(this.menuItem5_Popup);
             this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
             // 
             // menuItem7
             // 
             this.menuItem7.Index = 1;
             this.menuItem7.Text = "Refresh";
+            this.menuItem7.Click += new System.EventHandler(this.menuItem7_Click);
             // 
             // menuItem4
             // 
@@ -605,6 +608,11 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 		private void menuItem3_Click(object sender, System.EventArgs e)
 		{
 			CloseApplication();
+		}
+
+		private void menuItem7_Click(object sender, System.EventArgs e)
+		{
+			CancelChanges();
 		}
 
 		private void menuItem5_Popup(object sender, EventArgs e)

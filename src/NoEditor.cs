@@ -1,4 +1,3 @@
-using BMX = BMXNet;
 
 namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 {
