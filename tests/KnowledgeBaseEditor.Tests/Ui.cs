@@ -67,6 +67,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor.Tests {
 					AnswerError = null;
 					Answers.Clear();
 					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray()) form.Dispose();
+					HoldAlt(false);
 					done.Set();
 				}
 			});

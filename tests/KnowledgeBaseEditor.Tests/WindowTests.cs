@@ -230,15 +230,11 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor.Tests {
 		public void StartsOfflineWithoutLoginOrData() {
 			OnUiThread(delegate {
 				HoldAlt(true);
-				try {
-					KnowledgeBaseEditorWindow window = Open(dialog => { HoldAlt(true); Choose("Periodic Exams")(dialog); });
-					Assert.Equal(new[] { "Select Editor: EditorSelectionDialog" }, Seen);
-					Assert.Equal("PCC + KnowledgeBase + Periodic Exams", window.Text);
-					Assert.Null(Grid(window).DataSource);
-					Assert.False(ToolEnabled(window, "SaveChanges"));
-				} finally {
-					HoldAlt(false);
-				}
+				KnowledgeBaseEditorWindow window = Open(dialog => { HoldAlt(true); Choose("Periodic Exams")(dialog); });
+				Assert.Equal(new[] { "Select Editor: EditorSelectionDialog" }, Seen);
+				Assert.Equal("PCC + KnowledgeBase + Periodic Exams", window.Text);
+				Assert.Null(Grid(window).DataSource);
+				Assert.False(ToolEnabled(window, "SaveChanges"));
 			});
 		}
 	}
