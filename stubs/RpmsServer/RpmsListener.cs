@@ -12,13 +12,13 @@ namespace RpmsServer {
 	using System.Xml;
 
 	public class RpmsListener {
-		private readonly XmlDocument _users = new XmlDocument();
+		private readonly XmlDocument _data = new XmlDocument();
 		private readonly Dictionary<string, DataTable> _lists = new Dictionary<string, DataTable>();
 		private TcpListener _listener;
 
 		public RpmsListener(string dataFile) {
-			_users.Load(dataFile);
-			foreach (XmlElement list in _users.SelectNodes("/rpms/list")) {
+			_data.Load(dataFile);
+			foreach (XmlElement list in _data.SelectNodes("/rpms/list")) {
 				DataTable table = new DataTable(list.GetAttribute("rpc"));
 				table.Columns.Add("BMXIEN", typeof(int));
 				table.Columns.Add("START (MOS)", typeof(int));
@@ -121,7 +121,7 @@ namespace RpmsServer {
 		}
 
 		private XmlElement FindUser(Predicate<XmlElement> match) {
-			foreach (XmlElement user in _users.SelectNodes("/rpms/user")) {
+			foreach (XmlElement user in _data.SelectNodes("/rpms/user")) {
 				if (match(user)) return user;
 			}
 			return null;
