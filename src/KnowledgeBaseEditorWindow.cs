@@ -310,11 +310,11 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 			SaveChanges();
 		}
 
-		public void SaveChanges()
+		public bool SaveChanges()
 		{
+			bool rslt = false;
 			if (activeEditor != null) {
 				Cursor = Cursors.WaitCursor;
-				bool rslt = false;
 				// The cursor is restored in finally even if the editor's save throws.
 				try {
 					rslt = activeEditor.SaveChanges();
@@ -329,6 +329,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 				}
 			}
 			UpdateCues();
+			return rslt;
 		}
 
 		public List<Editor> Editors {
@@ -529,8 +530,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 				kbGrid.DisplayLayout.Override.SpecialRowSeparator = Infragistics.Win.UltraWinGrid.SpecialRowSeparator.TemplateAddRow;
 				kbGrid.DisplayLayout.Override.SpecialRowSeparatorAppearance.BackColor = Color.DimGray;
 				kbGrid.DisplayLayout.GroupByBox.Hidden = true;
-				ShowFilter = false;
-				ShowGroupBy = false;
+				ResetTools();
 				UpdateCues();
 			} finally {
 				Cursor = Cursors.Default;
@@ -563,8 +563,8 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 		}
 		
 		/// <summary>
-		/// Returns false only when the user picks Cancel. In every other case the active editor is
-		/// replaced by NoEditor.
+		/// Returns false when the user picks Cancel or the save fails, keeping the active editor. In
+		/// every other case the active editor is replaced by NoEditor.
 		/// </summary>
 		public bool CloseEditor() 
 		{
@@ -573,7 +573,9 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 				if (rslt == DialogResult.Yes) {
 				    try {					
 					    Cursor = Cursors.WaitCursor;
-						SaveChanges();
+						if (!SaveChanges()) {
+							return false;
+						}
 					} finally {
 						UpdateCues();
 						Cursor = Cursors.Default;		
@@ -593,15 +595,15 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 		}
 	
 		public void CloseApplication() {
-		    // Any exception while closing the editor is written to the console and the window
-		    // closes anyway.
+		    // Any exception while closing the editor is written to the console and shown, and the
+		    // window stays open so the changes are not lost.
 		    try {
 				if (CloseEditor()) {
 					Close();
 				}
 			} catch (Exception ex) {
 				Console.WriteLine(ex.StackTrace);
-				Close();
+				MessageBox.Show(ex.Message, "Unable to Save Changes");
 			}
 		}
 	

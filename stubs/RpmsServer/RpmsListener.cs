@@ -15,6 +15,7 @@ namespace RpmsServer {
 		private readonly XmlDocument _data = new XmlDocument();
 		private readonly Dictionary<string, DataTable> _lists = new Dictionary<string, DataTable>();
 		private TcpListener _listener;
+		private readonly List<TcpClient> _clients = new List<TcpClient>();
 
 		public RpmsListener(string dataFile) {
 			_data.Load(dataFile);
@@ -49,6 +50,7 @@ namespace RpmsServer {
 			Thread accept = new Thread(delegate() {
 				while (true) {
 					TcpClient client = _listener.AcceptTcpClient();
+					lock (_clients) _clients.Add(client);
 					Thread serve = new Thread(delegate() { Serve(client); });
 					serve.IsBackground = true;
 					serve.Start();
@@ -56,6 +58,13 @@ namespace RpmsServer {
 			});
 			accept.IsBackground = true;
 			accept.Start();
+		}
+
+		/// <summary>
+		/// Ends every open connection, as a server going down would.
+		/// </summary>
+		public void DropConnections() {
+			lock (_clients) foreach (TcpClient client in _clients) client.Client.Shutdown(SocketShutdown.Both);
 		}
 
 		private void Serve(TcpClient client) {

@@ -5,8 +5,10 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor.Tests {
 	using System.Linq;
 	using System.Windows.Forms;
 	using System.Xml;
+	using IndianHealthService.BMXNet;
 	using Infragistics.Win;
 	using Infragistics.Win.UltraWinGrid;
+	using RpmsServer;
 	using Xunit;
 
 	public class WindowTests : WindowTest {
@@ -227,6 +229,31 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor.Tests {
 		}
 
 		[Fact]
+		public void ExitKeepsTheWindowAndTheChangesWhenTheSaveFails() {
+			OnUiThread(delegate {
+				KnowledgeBaseEditorWindow window = OpenEditor("Periodic Exams");
+				RpmsListener refusing = new RpmsListener(DataUnavailableTests.WithoutExams());
+				refusing.Start(0);
+				BMXNetConnectInfo info = new BMXNetConnectInfo();
+				info.Connect("127.0.0.1", refusing.Port, "DOCTOR1", "DOCTOR1!");
+				window.Editors.Single(editor => editor.Title == "Periodic Exams").Bmx = info.NetLib.OpenRpcSession();
+				Tick(window, 3);
+				Expect(Press(DialogResult.Yes), Press(DialogResult.OK));
+				ClickTool(window, "Exit");
+				Assert.Equal(": Unable to save changes.", Seen.Last());
+				Assert.True(window.Visible);
+
+				refusing.DropConnections();
+				Expect(Press(DialogResult.Yes), Press(DialogResult.OK));
+				ClickTool(window, "Exit");
+				Assert.StartsWith("Unable to Save Changes: The connection to the RPMS server was lost.", Seen.Last());
+				Assert.True(window.Visible);
+				Assert.Equal("YES", Active(window, 3));
+				window.Close();
+			});
+		}
+
+		[Fact]
 		public void StartsOfflineWithoutLoginOrData() {
 			OnUiThread(delegate {
 				HoldAlt(true);
@@ -242,7 +269,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor.Tests {
 	public class DataUnavailableTests : WindowTest {
 		public DataUnavailableTests() : base(WithoutExams()) { }
 
-		private static string WithoutExams() {
+		internal static string WithoutExams() {
 			XmlDocument data = new XmlDocument();
 			data.Load(DataFile);
 			XmlNode exams = data.SelectSingleNode("/rpms/list[@rpc='VEN KB EDIT EXAM']");
