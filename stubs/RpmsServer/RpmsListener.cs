@@ -88,6 +88,7 @@ namespace RpmsServer {
 				} catch (IOException) {
 					// The client went away.
 				}
+				lock (_clients) _clients.Remove(client);
 			}
 		}
 
