@@ -132,7 +132,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
             this.menuItem10,
             this.menuItem3});
             this.menuItem1.Text = "RPMS";
-            this.menuItem1.Popup += new System.EventHandler(this.menuItem5_Popup);
+            this.menuItem1.Popup += new System.EventHandler(this.menuItem1_Popup);
             // 
             // menuItem5
             // 
@@ -617,7 +617,7 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 			CancelChanges();
 		}
 
-		private void menuItem5_Popup(object sender, EventArgs e)
+		private void menuItem1_Popup(object sender, EventArgs e)
 		{
 			// Evaluated each time the RPMS menu opens, so Save is enabled only while the editor
 			// reports changes.

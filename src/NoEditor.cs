@@ -1,4 +1,3 @@
-
 namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 {
 	/// <summary>
