@@ -390,7 +390,6 @@ namespace IndianHealthService.WellChildModule.KnowledgeBaseEditor
 				}
 			    try {	
 					BMXNetConnectInfo info = loginDialog.BrokerInfo();
-					info = loginDialog.BrokerInfo();
 					if (info.Connected) {
 						BMXNetSession sess = info.NetLib.OpenRpcSession();
 						// Every editor gets the same RPC session, including the ones not chosen
